@@ -246,6 +246,9 @@ namespace App.WebViewBindings {
     internal sealed partial class DownloadArgsIdentity : FSharpFunc<DownloadEventArgs, Unit> {
       internal DownloadArgsIdentity() {
       }
+      public override Unit Invoke(DownloadEventArgs args) {
+        return null;
+      }
       internal static readonly DownloadArgsIdentity Instance = new DownloadArgsIdentity();
     }
   }

@@ -99,6 +99,24 @@ namespace Ellalor.Ssp.Android
     }
 
     [Serializable]
+    public class WebChromeClientImpl : WebChromeClient
+    {
+        internal View progressPane;
+        internal Func<AndroidUri, bool> isSspUrl;
+        internal View errorPane;
+
+        public override void OnProgressChanged(WebView webView, int newProgress)
+        {
+            if (newProgress == 100 && this.errorPane.Visibility != ViewStates.Visible)
+            {
+                this.progressPane.Visibility = ViewStates.Gone;
+                webView.Visibility = ViewStates.Visible;
+                webView.Alpha = 1f;
+            }
+        }
+    }
+
+    [Serializable]
     [Activity(Label = "@string/sg_ssp_app_name", MainLauncher = true, Icon = "@mipmap/ic_launcher", Theme = "@style/Theme.App.Starting", LaunchMode = LaunchMode.SingleTask, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainActivity : AndroidX.Activity.ComponentActivity
     {
@@ -107,6 +125,12 @@ namespace Ellalor.Ssp.Android
             return sspUrl.Scheme.Equals(candidateUrl.Scheme, StringComparison.OrdinalIgnoreCase)
                 && sspUrl.Host.Equals(candidateUrl.Host, StringComparison.OrdinalIgnoreCase)
                 && !string.Equals(candidateUrl.Path, "/sg/ssp/proxy-post");
+        }
+
+        internal void retry(WebView webView, WebViewClientImpl webViewClientImpl)
+        {
+            webViewClientImpl.ShouldOverrideUrlLoading(webView, webView.Url);
+            webView.Reload();
         }
 
         internal void restart(WebView webView, WebViewClientImpl webViewClientImpl)
@@ -149,7 +173,7 @@ namespace Ellalor.Ssp.Android
             var bttn_restart2 = errorPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart1);
             bttn_restart2.Click += (sender, args) => this.restart(webView, webViewClient);
 
-            webView.DownloadStart += (sender, args) => { };
+            webView.Download += (sender, args) => { };
 
             var webSettings = webView.Settings;
 
