@@ -1,0 +1,78 @@
+using Android.App;
+using Android.Views;
+using Android.Webkit;
+using Ellalor.Ssp.Android;
+using Xunit;
+
+// One class: Application.Context and what the device shows are static in the stand-in, so these tests run one at a time.
+public class MainActivityTests
+{
+    private const string Home = "https://localhost/sg/ssp/";
+    private const string Account = "https://localhost/sg/ssp/account";
+
+    private readonly Activity activity = Application.Launch(typeof(MainActivity).Assembly);
+
+    private WebView WebView => this.activity.FindViewById<WebView>(Resource.Id.sg_ssp_web_view_main);
+
+    private ViewStates Pane(int id) => this.activity.FindViewById<View>(id).Visibility;
+
+    [Fact]
+    public void OpensThePortal()
+    {
+        Assert.Equal("SSP", this.activity.Title);
+        Assert.Equal(new[] { "load: " + Home }, Application.Shown);
+        Assert.Equal(Home, this.WebView.Url);
+        Assert.Equal((ViewStates.Visible, 1f), (this.WebView.Visibility, this.WebView.Alpha));
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_progress_pane));
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_error_pane));
+    }
+
+    [Fact]
+    public void BrowsesPortalLinksInTheApp()
+    {
+        this.WebView.Tap(Account);
+
+        Assert.Equal(Account, this.WebView.Url);
+        Assert.Equal("load: " + Account, Application.Shown[^1]);
+        Assert.Equal((ViewStates.Visible, 1f), (this.WebView.Visibility, this.WebView.Alpha));
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_progress_pane));
+    }
+
+    [Theory]
+    [InlineData("https://example.org/")]
+    [InlineData("http://localhost/sg/ssp/account")]
+    [InlineData("https://localhost/sg/ssp/proxy-post")]
+    public void HandsOtherLinksOut(string url)
+    {
+        Application.Shown.Clear();
+
+        this.WebView.Tap(url);
+
+        Assert.Equal(Home, this.WebView.Url);
+        Assert.Equal(new[] { "intent: android.intent.action.VIEW " + url, "toast: This page opens outside the app." }, Application.Shown);
+    }
+
+    [Fact]
+    public void BackGoesThroughThePagesThenLeaves()
+    {
+        this.WebView.Tap(Account);
+
+        this.activity.OnBackPressed();
+        Assert.Equal(Home, this.WebView.Url);
+        Assert.False(this.activity.IsFinishing);
+
+        this.activity.OnBackPressed();
+        Assert.True(this.activity.IsFinishing);
+    }
+
+    [Fact]
+    public void BackOnTheInAppHomePageLeaves()
+    {
+        this.WebView.Tap("https://localhost/sg/ssp/inapp");
+
+        this.activity.OnBackPressed();
+
+        Assert.True(this.activity.IsFinishing);
+        Assert.Equal("https://localhost/sg/ssp/inapp", this.WebView.Url);
+    }
+}
