@@ -5,6 +5,7 @@ using System.Globalization;
 using Android.App;
 using Android.Views;
 using Android.Webkit;
+using Android.Widget;
 using Ellalor.Ssp.Android;
 
 var activity = Application.Launch(typeof(MainActivity).Assembly);
@@ -22,6 +23,12 @@ while ((line = Console.ReadLine()) != null)
         case "back":
             activity.OnBackPressed();
             break;
+        case "press":
+            activity.FindViewById<View>(Id(words[1])).FindViewById<Button>(Id(words[2])).PerformClick();
+            break;
+        case "ssl-error":
+            webView.ReportSslError();
+            break;
         default:
             Console.WriteLine("unknown command: " + words[0]);
             break;
@@ -37,8 +44,15 @@ void Print()
     Console.WriteLine("url: " + webView.Url);
     Console.WriteLine($"web view: {State(webView)}, alpha {webView.Alpha.ToString(CultureInfo.InvariantCulture)}");
     Console.WriteLine("progress pane: " + State(activity.FindViewById<View>(Resource.Id.sg_ssp_progress_pane)));
-    Console.WriteLine("error pane: " + State(activity.FindViewById<View>(Resource.Id.sg_ssp_error_pane)));
+    var errorPane = activity.FindViewById<View>(Resource.Id.sg_ssp_error_pane);
+    Console.WriteLine("error pane: " + State(errorPane));
+    if (errorPane.Visibility == ViewStates.Visible)
+    {
+        Console.WriteLine("error: " + errorPane.FindViewById<TextView>(Resource.Id.sg_ssp_error_text).Text);
+    }
     Console.WriteLine();
 }
+
+int Id(string name) => activity.Resources.GetIdentifier(name, "id", null);
 
 string State(View view) => view.Visibility.ToString().ToLowerInvariant();

@@ -465,6 +465,13 @@ namespace Android.Webkit
             }
         }
 
+        // host side: the engine reports an SSL error for the page that is showing, then the page complete
+        public void ReportSslError()
+        {
+            this.client.OnReceivedSslError(this, new SslErrorHandler(), new SslError());
+            this.chromeClient.OnProgressChanged(this, 100);
+        }
+
         private class Request : IWebResourceRequest
         {
             public bool IsForMainFrame { get; set; }

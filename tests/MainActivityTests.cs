@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Views;
 using Android.Webkit;
+using Android.Widget;
 using Ellalor.Ssp.Android;
 using Xunit;
 
@@ -75,4 +76,57 @@ public class MainActivityTests
         Assert.True(this.activity.IsFinishing);
         Assert.Equal("https://localhost/sg/ssp/inapp", this.WebView.Url);
     }
+
+    [Fact]
+    public void SslErrorShowsTheErrorPaneAndThePageStaysHiddenWhenItCompletes()
+    {
+        this.WebView.ReportSslError();
+
+        Assert.Equal(ViewStates.Gone, this.WebView.Visibility);
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_progress_pane));
+        Assert.Equal(ViewStates.Visible, this.Pane(Resource.Id.sg_ssp_error_pane));
+        Assert.Equal("Could not connect to the portal (ssl-cert).", this.activity.FindViewById<TextView>(Resource.Id.sg_ssp_error_text).Text);
+    }
+
+    [Theory]
+    [InlineData(Resource.Id.sg_ssp_progress_pane)]
+    [InlineData(Resource.Id.sg_ssp_error_pane)]
+    public void RetryReloadsThePageThatWasShowing(int pane)
+    {
+        this.WebView.Tap(Account);
+        this.WebView.ReportSslError();
+
+        this.Press(pane, Resource.Id.sg_ssp_button_restart);
+
+        Assert.Equal("load: " + Account, Application.Shown[^1]);
+        Assert.Equal(Account, this.WebView.Url);
+        Assert.Equal((ViewStates.Visible, 1f), (this.WebView.Visibility, this.WebView.Alpha));
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_progress_pane));
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_error_pane));
+    }
+
+    [Fact]
+    public void RestartGoesToTheStartPage()
+    {
+        this.WebView.Tap(Account);
+        this.WebView.ReportSslError();
+
+        this.Press(Resource.Id.sg_ssp_error_pane, Resource.Id.sg_ssp_button_restart1);
+
+        Assert.Equal("load: " + Home, Application.Shown[^1]);
+        Assert.Equal(Home, this.WebView.Url);
+        Assert.Equal(ViewStates.Visible, this.WebView.Visibility);
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_error_pane));
+    }
+
+    [Fact]
+    public void RestartOnTheStartPageReloadsIt()
+    {
+        this.Press(Resource.Id.sg_ssp_error_pane, Resource.Id.sg_ssp_button_restart1);
+
+        Assert.Equal(new[] { "load: " + Home, "load: " + Home }, Application.Shown);
+        Assert.False(this.WebView.CanGoBack());
+    }
+
+    private void Press(int pane, int button) => this.activity.FindViewById<View>(pane).FindViewById<Button>(button).PerformClick();
 }

@@ -160,15 +160,15 @@ namespace Ellalor.Ssp.Android
             var webView = this.FindViewById<WebView>(Resource.Id.sg_ssp_web_view_main);
             var progressPane = this.FindViewById<View>(Resource.Id.sg_ssp_progress_pane);
             var errorPane = this.FindViewById<View>(Resource.Id.sg_ssp_error_pane);
-            var webViewClient = new WebViewClientImpl { isSspUrl = url => this.isSspUrl(ssp_url, url), progressPane = progressPane, errorPane = errorPane };
+            var webViewClient = new WebViewClientImpl { isSspUrl = url => this.isSspUrl(ssp_url, url), progressPane = progressPane, errorPane = errorPane, errorText = errorPane.FindViewById<TextView>(Resource.Id.sg_ssp_error_text) };
 
             var webChromeCient = new WebChromeClientImpl { isSspUrl = url => this.isSspUrl(ssp_url, url), progressPane = progressPane, errorPane = errorPane };
 
             var bttn_restart = progressPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart);
-            bttn_restart.Click += (sender, args) => this.restart(webView, webViewClient);
+            bttn_restart.Click += (sender, args) => this.retry(webView, webViewClient);
 
             var bttn_restart1 = errorPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart);
-            bttn_restart1.Click += (sender, args) => this.restart(webView, webViewClient);
+            bttn_restart1.Click += (sender, args) => this.retry(webView, webViewClient);
 
             var bttn_restart2 = errorPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart1);
             bttn_restart2.Click += (sender, args) => this.restart(webView, webViewClient);
