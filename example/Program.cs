@@ -3,6 +3,7 @@
 using System;
 using System.Globalization;
 using Android.App;
+using Android.Content;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -28,6 +29,17 @@ while ((line = Console.ReadLine()) != null)
             break;
         case "ssl-error":
             webView.ReportSslError();
+            break;
+        case "upload":
+            webView.ClickFileInput();
+            if (words.Length > 1)
+            {
+                activity.DeliverResult(activity.ResultRequestCode, Result.Ok, new Intent { Data = Android.Net.Uri.Parse("file://" + words[1]) });
+            }
+            else
+            {
+                activity.DeliverResult(activity.ResultRequestCode, Result.Canceled, null);
+            }
             break;
         default:
             Console.WriteLine("unknown command: " + words[0]);

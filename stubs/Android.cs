@@ -196,6 +196,9 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
+        // host side: the request code of the last activity started for a result
+        public int ResultRequestCode { get; private set; }
+
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
         }
@@ -226,8 +229,19 @@ namespace Android.App
             Application.Shown.Add("finished");
         }
 
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            this.ResultRequestCode = requestCode;
+        }
+
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
+        }
+
+        // host side: the activity started for a result hands it back
+        public void DeliverResult(int requestCode, Result resultCode, Intent data)
+        {
+            this.OnActivityResult(requestCode, resultCode, data);
         }
 
         private View Inflate(XElement element)
@@ -401,6 +415,19 @@ namespace Android.Webkit
         public virtual void OnProgressChanged(WebView view, int newProgress)
         {
         }
+
+        public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
+        {
+            return false;
+        }
+
+        public class FileChooserParams : Java.Lang.Object
+        {
+            public Intent CreateIntent()
+            {
+                return new Intent("android.intent.action.GET_CONTENT");
+            }
+        }
     }
 
     public class WebView : View
@@ -470,6 +497,20 @@ namespace Android.Webkit
         {
             this.client.OnReceivedSslError(this, new SslErrorHandler(), new SslError());
             this.chromeClient.OnProgressChanged(this, 100);
+        }
+
+        // host side: the page's file input asks for a file
+        public void ClickFileInput()
+        {
+            this.chromeClient.OnShowFileChooser(this, new FilePathCallback(), new WebChromeClient.FileChooserParams());
+        }
+
+        private class FilePathCallback : Java.Lang.Object, IValueCallback
+        {
+            public void OnReceiveValue(Java.Lang.Object value)
+            {
+                Application.Shown.Add("upload: " + (value == null ? "null" : string.Join(" ", value.array.Cast<object>())));
+            }
         }
 
         private class Request : IWebResourceRequest

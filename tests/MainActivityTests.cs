@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -126,6 +127,30 @@ public class MainActivityTests
 
         Assert.Equal(new[] { "load: " + Home, "load: " + Home }, Application.Shown);
         Assert.False(this.WebView.CanGoBack());
+    }
+
+    [Fact]
+    public void UploadHandsThePickedFileOrNullToThePage()
+    {
+        Application.Shown.Clear();
+
+        this.WebView.ClickFileInput();
+        this.activity.DeliverResult(this.activity.ResultRequestCode, Result.Ok, new Intent { Data = Android.Net.Uri.Parse("file:///tmp/report.pdf") });
+        this.WebView.ClickFileInput();
+        this.activity.DeliverResult(this.activity.ResultRequestCode, Result.Canceled, null);
+
+        Assert.Equal(new[] { "upload: file:///tmp/report.pdf", "upload: null" }, Application.Shown);
+    }
+
+    [Fact]
+    public void AResultForAnotherRequestDoesNotReachThePage()
+    {
+        Application.Shown.Clear();
+
+        this.WebView.ClickFileInput();
+        this.activity.DeliverResult(this.activity.ResultRequestCode + 1, Result.Ok, new Intent { Data = Android.Net.Uri.Parse("file:///tmp/report.pdf") });
+
+        Assert.Empty(Application.Shown);
     }
 
     private void Press(int pane, int button) => this.activity.FindViewById<View>(pane).FindViewById<Button>(button).PerformClick();

@@ -114,6 +114,13 @@ namespace Ellalor.Ssp.Android
                 webView.Alpha = 1f;
             }
         }
+
+        public override bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
+        {
+            AndroidUtil.FileChooser.activeFilePathCallback = Tuple.Create(webView, filePathCallback);
+            ((Activity)webView.Context).StartActivityForResult(fileChooserParams.CreateIntent(), AndroidUtil.FileChooser.requestCode);
+            return true;
+        }
     }
 
     [Serializable]
