@@ -22,11 +22,8 @@ public class MainActivityTests
     public void OpensThePortal()
     {
         Assert.Equal("SSP", this.activity.Title);
-        Assert.Equal(new[] { "load: " + Home }, Application.Shown);
-        Assert.Equal(Home, this.WebView.Url);
-        Assert.Equal((ViewStates.Visible, 1f), (this.WebView.Visibility, this.WebView.Alpha));
-        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_progress_pane));
-        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_error_pane));
+        Assert.Single(Application.Shown);
+        this.AssertShowing(Home);
     }
 
     [Fact]
@@ -34,10 +31,7 @@ public class MainActivityTests
     {
         this.WebView.Tap(Account);
 
-        Assert.Equal(Account, this.WebView.Url);
-        Assert.Equal("load: " + Account, Application.Shown[^1]);
-        Assert.Equal((ViewStates.Visible, 1f), (this.WebView.Visibility, this.WebView.Alpha));
-        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_progress_pane));
+        this.AssertShowing(Account);
     }
 
     [Theory]
@@ -99,11 +93,7 @@ public class MainActivityTests
 
         this.Press(pane, Resource.Id.sg_ssp_button_restart);
 
-        Assert.Equal("load: " + Account, Application.Shown[^1]);
-        Assert.Equal(Account, this.WebView.Url);
-        Assert.Equal((ViewStates.Visible, 1f), (this.WebView.Visibility, this.WebView.Alpha));
-        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_progress_pane));
-        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_error_pane));
+        this.AssertShowing(Account);
     }
 
     [Fact]
@@ -114,10 +104,7 @@ public class MainActivityTests
 
         this.Press(Resource.Id.sg_ssp_error_pane, Resource.Id.sg_ssp_button_restart1);
 
-        Assert.Equal("load: " + Home, Application.Shown[^1]);
-        Assert.Equal(Home, this.WebView.Url);
-        Assert.Equal(ViewStates.Visible, this.WebView.Visibility);
-        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_error_pane));
+        this.AssertShowing(Home);
     }
 
     [Fact]
@@ -151,6 +138,16 @@ public class MainActivityTests
         this.activity.DeliverResult(this.activity.ResultRequestCode + 1, Result.Ok, new Intent { Data = Android.Net.Uri.Parse("file:///tmp/report.pdf") });
 
         Assert.Empty(Application.Shown);
+    }
+
+    // The page has just loaded, and shows at full alpha with both panes gone.
+    private void AssertShowing(string url)
+    {
+        Assert.Equal("load: " + url, Application.Shown[^1]);
+        Assert.Equal(url, this.WebView.Url);
+        Assert.Equal((ViewStates.Visible, 1f), (this.WebView.Visibility, this.WebView.Alpha));
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_progress_pane));
+        Assert.Equal(ViewStates.Gone, this.Pane(Resource.Id.sg_ssp_error_pane));
     }
 
     private void Press(int pane, int button) => this.activity.FindViewById<View>(pane).FindViewById<Button>(button).PerformClick();
