@@ -169,7 +169,7 @@ namespace Ellalor.Ssp.Android
             var errorPane = this.FindViewById<View>(Resource.Id.sg_ssp_error_pane);
             var webViewClient = new WebViewClientImpl { isSspUrl = url => this.isSspUrl(ssp_url, url), progressPane = progressPane, errorPane = errorPane, errorText = errorPane.FindViewById<TextView>(Resource.Id.sg_ssp_error_text) };
 
-            var webChromeCient = new WebChromeClientImpl { isSspUrl = url => this.isSspUrl(ssp_url, url), progressPane = progressPane, errorPane = errorPane };
+            var webChromeClient = new WebChromeClientImpl { isSspUrl = url => this.isSspUrl(ssp_url, url), progressPane = progressPane, errorPane = errorPane };
 
             var bttn_restart = progressPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart);
             bttn_restart.Click += (sender, args) => this.retry(webView, webViewClient);
@@ -193,7 +193,7 @@ namespace Ellalor.Ssp.Android
             webSettings.DomStorageEnabled = true;
             webSettings.DatabaseEnabled = true;
             webView.SetWebViewClient(webViewClient);
-            webView.SetWebChromeClient(webChromeCient);
+            webView.SetWebChromeClient(webChromeClient);
             this.restart(webView, webViewClient);
         }
 
