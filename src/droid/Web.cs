@@ -161,24 +161,24 @@ namespace Ellalor.Ssp.Android
             base.OnCreate(bundle);
             this.SetContentView(Resource.Layout.sg_ssp_activity_main);
 
-            var ssp_url = new Uri(
+            var inappHomePage = new Uri(
                 Application.Context.Resources.GetString(Resource.String.sg_ssp_url_inapp_home_page),
                 UriKind.Absolute);
             var webView = this.FindViewById<WebView>(Resource.Id.sg_ssp_web_view_main);
             var progressPane = this.FindViewById<View>(Resource.Id.sg_ssp_progress_pane);
             var errorPane = this.FindViewById<View>(Resource.Id.sg_ssp_error_pane);
-            var webViewClient = new WebViewClientImpl { isSspUrl = url => this.isSspUrl(ssp_url, url), progressPane = progressPane, errorPane = errorPane, errorText = errorPane.FindViewById<TextView>(Resource.Id.sg_ssp_error_text) };
+            var webViewClient = new WebViewClientImpl { isSspUrl = url => this.isSspUrl(inappHomePage, url), progressPane = progressPane, errorPane = errorPane, errorText = errorPane.FindViewById<TextView>(Resource.Id.sg_ssp_error_text) };
 
-            var webChromeClient = new WebChromeClientImpl { isSspUrl = url => this.isSspUrl(ssp_url, url), progressPane = progressPane, errorPane = errorPane };
+            var webChromeClient = new WebChromeClientImpl { isSspUrl = url => this.isSspUrl(inappHomePage, url), progressPane = progressPane, errorPane = errorPane };
 
-            var bttn_restart = progressPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart);
-            bttn_restart.Click += (sender, args) => this.retry(webView, webViewClient);
+            var progressRetryButton = progressPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart);
+            progressRetryButton.Click += (sender, args) => this.retry(webView, webViewClient);
 
-            var bttn_restart1 = errorPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart);
-            bttn_restart1.Click += (sender, args) => this.retry(webView, webViewClient);
+            var errorRetryButton = errorPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart);
+            errorRetryButton.Click += (sender, args) => this.retry(webView, webViewClient);
 
-            var bttn_restart2 = errorPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart1);
-            bttn_restart2.Click += (sender, args) => this.restart(webView, webViewClient);
+            var errorRestartButton = errorPane.FindViewById<Button>(Resource.Id.sg_ssp_button_restart1);
+            errorRestartButton.Click += (sender, args) => this.restart(webView, webViewClient);
 
             webView.Download += (sender, args) => { };
 
@@ -199,12 +199,12 @@ namespace Ellalor.Ssp.Android
 
         public override void OnBackPressed()
         {
-            var ssp_url = Application.Context.Resources.GetString(Resource.String.sg_ssp_url_inapp_home_page);
+            var inappHomePage = Application.Context.Resources.GetString(Resource.String.sg_ssp_url_inapp_home_page);
 
             var webView = this.FindViewById<WebView>(Resource.Id.sg_ssp_web_view_main);
 
             if (webView.CanGoBack()
-                && !webView.Url.Equals(ssp_url, StringComparison.OrdinalIgnoreCase))
+                && !webView.Url.Equals(inappHomePage, StringComparison.OrdinalIgnoreCase))
             {
                 webView.GoBack();
             }
