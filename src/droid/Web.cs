@@ -157,7 +157,7 @@ namespace Ellalor.Ssp.Android
 
         protected override void OnCreate(Bundle bundle)
         {
-            var splashScreen = AndroidX.Core.SplashScreen.SplashScreen.InstallSplashScreen(this);
+            AndroidX.Core.SplashScreen.SplashScreen.InstallSplashScreen(this);
             base.OnCreate(bundle);
             this.SetContentView(Resource.Layout.sg_ssp_activity_main);
 
