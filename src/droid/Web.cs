@@ -41,7 +41,6 @@ namespace Ellalor.Ssp.Android
         }
     }
 
-    [Serializable]
     public class WebViewClientImpl : WebViewClient
     {
         internal View progressPane;
@@ -98,7 +97,6 @@ namespace Ellalor.Ssp.Android
         }
     }
 
-    [Serializable]
     public class WebChromeClientImpl : WebChromeClient
     {
         internal View progressPane;
@@ -123,7 +121,6 @@ namespace Ellalor.Ssp.Android
         }
     }
 
-    [Serializable]
     [Activity(Label = "@string/sg_ssp_app_name", MainLauncher = true, Icon = "@mipmap/ic_launcher", Theme = "@style/Theme.App.Starting", LaunchMode = LaunchMode.SingleTask, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainActivity : AndroidX.Activity.ComponentActivity
     {
